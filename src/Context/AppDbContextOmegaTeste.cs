@@ -17,6 +17,7 @@ namespace PRINOVEL.Context
        
         public DbSet<Domain.Entities.Views.VW_HIERARQUIA_GRUPOS> VWHIGR { get; set; }
         public DbSet<Domain.Entities.Views.VwEtiquetaLote> VwEtiquetaLote { get; set; }
+        public DbSet<Domain.Entities.Views.VW_EPLT> VW_EPLT { get; set; }
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
             base.OnModelCreating(modelBuilder);
@@ -86,6 +87,15 @@ namespace PRINOVEL.Context
                 e.CProd,
                 e.NLote,
                 e.IdEtiqueta,
+            });
+
+            modelBuilder.Entity<Domain.Entities.Views.VW_EPLT>().HasKey(e => new
+            {
+                e.EMP_FIL,
+                e.ESTAB,
+                e.DEPOSITO,
+                e.C_PROD,
+                e.LOTE
             });
       
         }

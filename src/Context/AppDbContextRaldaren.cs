@@ -11,5 +11,6 @@ namespace PRINOVEL.Context
         public DbSet<PermissaoUsuario> PermissaoUsuario { get; set; }
         public DbSet<PortariaEvento> PortariaEvento { get; set; }
         public DbSet<PortariaRegistro> PortariaRegistros { get; set; }
+        public DbSet<AuditoriaEmail> AuditoriaEmail { get; set; }
     }
 }

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Server.IIS.Core;
 using System.Text.Json;
-using Infrastructure.Services.ApiFilial;
 
 namespace PRINOVEL.Controllers
 {

@@ -187,6 +187,34 @@ namespace PRINOVEL.ServiceTeste
         }
 
         /// <summary>
+        /// Finds the label by id alone, then answers the addressing screen of its own deposit.
+        /// </summary>
+        public async Task<ApiDataService<EnderecamentoEtiqueta>> GetByIdAsync(long id)
+        {
+            try
+            {
+                var etiqueta = await _context.TB_ETIQUETA.AsNoTracking().FirstOrDefaultAsync(e => e.ID_ETIQUETA == id);
+                if (etiqueta == null)
+                {
+                    return new ApiDataService<EnderecamentoEtiqueta>
+                    {
+                        IsError = true,
+                        MessageError = "Etiqueta não encontrada."
+                    };
+                }
+                return await GetEtiquetaByDepIdAsync(id, etiqueta.DEPOSITO);
+            }
+            catch (Exception ex)
+            {
+                return new ApiDataService<EnderecamentoEtiqueta>
+                {
+                    IsError = true,
+                    MessageError = ex.Message
+                };
+            }
+        }
+
+        /// <summary>
         /// Loads the whole table with no filter.
         /// </summary>
         public async Task<ApiDataService<IEnumerable<TB_ETIQUETA>>> GetAllAsync()

@@ -74,6 +74,23 @@ namespace PRINOVEL.Services
             }
         }
 
+        public async Task<ApiDataService<IEnumerable<PortariaEvento>>> GetEventosByRegistroIdAsync(int registroId)
+        {
+            try
+            {
+                var eventos = await _context.PortariaEvento.Where(e => e.REGISTROID == registroId).OrderBy(e => e.DATAEVENTO).ToListAsync();
+                if (eventos == null || !eventos.Any())
+                {
+                    return new ApiDataService<IEnumerable<PortariaEvento>> { IsError = true, MessageError = "Nenhum evento encontrado." };
+                }
+                return new ApiDataService<IEnumerable<PortariaEvento>> { Data = eventos };
+            }
+            catch (Exception ex)
+            {
+                return new ApiDataService<IEnumerable<PortariaEvento>> { IsError = true, MessageError = ex.Message };
+            }
+        }
+
         public async Task<ApiDataService<IEnumerable<PortariaRegistro>>> GetAtivosAsync()
         {
             try

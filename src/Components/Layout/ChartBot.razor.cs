@@ -11,7 +11,7 @@ namespace PRINOVEL.Components.Layout;
 /// it renders a panel with a header, the message list and an input row. Messages live only in this
 /// instance, so they last as long as the component does.
 /// </summary>
-public class ChatBot : ComponentBase
+public partial class ChatBot : ComponentBase
 {
     [Inject] private IJSRuntime JSRuntime { get; set; } = null!;
     private bool IsOpen = false;

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System.Text.Json;
 
-namespace PRINOVEL.Components.Layout.ChatBot;
+namespace PRINOVEL.Components.Layout;
 
 public partial class ChatBot: ComponentBase
     {

@@ -16,7 +16,7 @@ namespace PRINOVEL.Components.Pages.Auditoria;
 /// </summary>
 [Layout(typeof(MainLayout2))]
 [Route("/auditoria/send-email")]
-public class AuditoriaEmailPage: ComponentBase
+public class SendEmailPage: ComponentBase
 {
     #region Injections
     [Inject] private ISnackbar Snackbar { get; set; }

@@ -1,4 +1,3 @@
-using PRINOVEL.Components.Components;
 using PRINOVEL.Components.ViewModels;
 using Domain.Enums;
 using Microsoft.AspNetCore.Components;

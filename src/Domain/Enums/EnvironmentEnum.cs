@@ -1,0 +1,8 @@
+namespace Domain.Enums
+{
+    public enum EnvironmentEnum
+    {
+        Producao = 1,
+        Desenvolvimento = 2
+    }
+}

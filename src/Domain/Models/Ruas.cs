@@ -1,0 +1,7 @@
+namespace Domain.Models
+{
+    public class Ruas
+    {
+        public string? Nome { get; set; }
+    }
+}

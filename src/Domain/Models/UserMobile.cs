@@ -1,0 +1,11 @@
+using Domain.Enums;
+
+namespace Domain.Models
+{
+    public class UserMobile
+    {
+        public string Username { get; set; } = string.Empty;
+        public string Password { get; set; } = string.Empty;
+        public EnvironmentEnum Environment { get; set; }
+    }
+}

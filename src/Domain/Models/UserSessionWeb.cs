@@ -1,0 +1,13 @@
+using Domain.Enums;
+
+namespace Domain.Models
+{
+    public class UserSessionWeb
+    {
+        public int Id { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public int Level { get; set; }
+        public EnvironmentEnum Environment { get; set; }
+        public DateTime DateTime { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Infrastructure.Repositories
+{
+    /// <summary>
+    /// Handed to InventarioService; none of its members is called yet.
+    /// </summary>
+    public class AccessService
+    {
+    }
+}
