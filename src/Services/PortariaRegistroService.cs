@@ -95,9 +95,9 @@ namespace PRINOVEL.Services
         {
             try
             {
-                // Only active records of type Visitante are listed. Active staff records are left
-                // out.
-                var registros = await _context.PortariaRegistros.Where(r => r.ATIVO && r.TIPO == TipoRegistroPortaria.Visitante).ToListAsync();
+                // Only active records of type Colaborador, the ones the gate page registers, are
+                // listed.
+                var registros = await _context.PortariaRegistros.Where(r => r.ATIVO && r.TIPO == TipoRegistroPortaria.Colaborador).ToListAsync();
                 if (registros == null || !registros.Any())
                 {
                     return new ApiDataService<IEnumerable<PortariaRegistro>> { IsError = true, MessageError = "Nenhum registro encontrado." };
