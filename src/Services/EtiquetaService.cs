@@ -112,6 +112,7 @@ public class EtiquetaService : IEtiquetaService
                         EmpFil = e.EmpFil,
                         SaldoLote = e.SaldoLote,
                         QtdEnder = e.QtdEnder,
+                        SaldoAEnder = e.SaldoAEnder,
                         Qtde = e.Qtde,
                         CProd = e.CProd,
                         Endereco = e.Endereco,

@@ -61,6 +61,8 @@ public class AppFactory : WebApplicationFactory<Program>
         return client;
     }
 
+    public T Service<T>() where T : notnull => Services.CreateScope().ServiceProvider.GetRequiredService<T>();
+
     public T Db<T>(Action<T>? seed = null) where T : Microsoft.EntityFrameworkCore.DbContext
     {
         var db = Services.CreateScope().ServiceProvider.GetRequiredService<T>();
