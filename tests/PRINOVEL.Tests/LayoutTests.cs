@@ -1,0 +1,107 @@
+using Bunit;
+using Domain.DTOs;
+using Domain.Enums;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using PRINOVEL.Components;
+using PRINOVEL.Components.Layout;
+using PRINOVEL.Components.Layout.Menu;
+using PRINOVEL.Components.Pages;
+
+namespace PRINOVEL.Tests;
+
+[Collection("App")]
+public class LayoutTests(AppFactory app)
+{
+    private static void SignIn(IRenderedComponent<Login> cut, string user, string password)
+    {
+        var inputs = cut.FindAll("input");
+        inputs[0].Change(user);
+        inputs[1].Change(password);
+        cut.Find("form").Submit();
+    }
+
+    [Fact]
+    public void Sign_in_fills_the_session_and_goes_home()
+    {
+        using var ctx = Ui.Context(app);
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo("/login");
+        var cut = ctx.Render<Login>();
+        SignIn(cut, "teste", AppFactory.Senha);
+
+        cut.WaitForAssertion(() => Assert.Equal("http://localhost/", navigation.Uri), TimeSpan.FromSeconds(5));
+        var session = ctx.Services.GetRequiredService<SessionState>();
+        Assert.Equal((500, "Usuário Teste"), (session.Id, session.Name));
+        Assert.Equal(Enum.GetValues<Modulos>().Length, session.MenuItemsUsers.Count);
+        Assert.Contains("Olá, Usuário Teste!", ctx.Render<Home>().Markup);
+    }
+
+    [Fact]
+    public void A_wrong_password_shows_the_services_message_and_home_without_session_goes_to_login()
+    {
+        using var ctx = Ui.Context(app);
+        var cut = ctx.Render<Login>();
+        SignIn(cut, "teste", "errada");
+        cut.WaitForAssertion(() => Assert.Contains("Falha não conhecida 0001.", cut.Markup), TimeSpan.FromSeconds(5));
+
+        ctx.Render<Home>();
+        Assert.Equal("http://localhost/login", ctx.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public void The_menu_shows_only_the_permitted_pages()
+    {
+        using var ctx = Ui.Context(app);
+        ctx.Services.GetRequiredService<SessionState>().MenuItemsUsers = new() { new PermissaoUsuarioDto { IdCod = (int)Modulos.PlacaAvisos } };
+        var markup = ctx.Render<NavMenu>().Markup;
+
+        Assert.Contains("WMS", markup);
+        Assert.DoesNotContain("Portaria", markup);
+        Assert.DoesNotContain("Auditoria", markup);
+        Assert.Contains("href=\"/\"", markup);
+
+        var menu = MenuBuilder.BuildMenu(new() { new PermissaoUsuarioDto { IdCod = (int)Modulos.AuditoriaEmails } });
+        var auditoria = Assert.Single(menu, m => m.IsVisible);
+        Assert.Equal(new[] { false, true }, auditoria.Children.Select(c => c.IsVisible));
+    }
+
+    [Fact]
+    public void The_chat_answers_help_and_unknown_messages()
+    {
+        using var ctx = Ui.Context(app);
+        var cut = ctx.Render<ChatBot>();
+        cut.Find("button").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Eu sou o Pedro", cut.Markup));
+
+        void Send(string text)
+        {
+            cut.Find("input").Input(text);
+            cut.Find("input").KeyUp("Enter");
+        }
+
+        Send("   ");
+        Assert.Single(cut.FindAll(".mud-chat"));
+
+        Send("preciso de ajuda");
+        cut.WaitForAssertion(() => Assert.Contains("Claro! Posso ajudar com:", cut.Markup), TimeSpan.FromSeconds(3));
+        Send("xyz");
+        cut.WaitForAssertion(() => Assert.Contains("Desculpe, não entendi completamente.", cut.Markup), TimeSpan.FromSeconds(3));
+        Assert.Equal(5, cut.FindAll(".mud-chat").Count);
+
+        cut.Find(".chat-header button").Click();
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".chat-box")));
+    }
+
+    [Fact]
+    public void The_page_under_construction_returns_home()
+    {
+        using var ctx = Ui.Context(app);
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo("/em-construcao");
+        var cut = ctx.Render<EmContrucao>();
+        Assert.Contains("imagens/engineer.png", cut.Markup);
+        cut.Find("button").Click();
+        Assert.Equal("http://localhost/", navigation.Uri);
+    }
+}
