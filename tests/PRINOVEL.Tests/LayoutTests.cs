@@ -22,9 +22,9 @@ public class LayoutTests(AppFactory app)
     }
 
     [Fact]
-    public void Sign_in_fills_the_session_and_goes_home()
+    public async Task Sign_in_fills_the_session_and_goes_home()
     {
-        using var ctx = Ui.Context(app);
+        await using var ctx = Ui.Context(app);
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
         navigation.NavigateTo("/login");
         var cut = ctx.Render<Login>();
@@ -38,9 +38,9 @@ public class LayoutTests(AppFactory app)
     }
 
     [Fact]
-    public void A_wrong_password_shows_the_services_message_and_home_without_session_goes_to_login()
+    public async Task A_wrong_password_shows_the_services_message_and_home_without_session_goes_to_login()
     {
-        using var ctx = Ui.Context(app);
+        await using var ctx = Ui.Context(app);
         var cut = ctx.Render<Login>();
         SignIn(cut, "teste", "errada");
         cut.WaitForAssertion(() => Assert.Contains("Falha não conhecida 0001.", cut.Markup), TimeSpan.FromSeconds(5));
@@ -50,9 +50,9 @@ public class LayoutTests(AppFactory app)
     }
 
     [Fact]
-    public void The_menu_shows_only_the_permitted_pages()
+    public async Task The_menu_shows_only_the_permitted_pages()
     {
-        using var ctx = Ui.Context(app);
+        await using var ctx = Ui.Context(app);
         ctx.Services.GetRequiredService<SessionState>().MenuItemsUsers = new() { new PermissaoUsuarioDto { IdCod = (int)Modulos.PlacaAvisos } };
         var markup = ctx.Render<NavMenu>().Markup;
 
@@ -67,9 +67,9 @@ public class LayoutTests(AppFactory app)
     }
 
     [Fact]
-    public void The_chat_answers_help_and_unknown_messages()
+    public async Task The_chat_answers_help_and_unknown_messages()
     {
-        using var ctx = Ui.Context(app);
+        await using var ctx = Ui.Context(app);
         var cut = ctx.Render<ChatBot>();
         cut.Find("button").Click();
         cut.WaitForAssertion(() => Assert.Contains("Eu sou o Pedro", cut.Markup));
@@ -94,9 +94,9 @@ public class LayoutTests(AppFactory app)
     }
 
     [Fact]
-    public void The_page_under_construction_returns_home()
+    public async Task The_page_under_construction_returns_home()
     {
-        using var ctx = Ui.Context(app);
+        await using var ctx = Ui.Context(app);
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
         navigation.NavigateTo("/em-construcao");
         var cut = ctx.Render<EmContrucao>();
