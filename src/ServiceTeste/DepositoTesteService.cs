@@ -21,22 +21,9 @@ namespace PRINOVEL.ServiceTeste
             _context = context;
         }
 
-        public async Task<ApiDataService<TB_REF_INVENTARIO>> GetRefAsync()
+        public Task<ApiDataService<TB_REF_INVENTARIO>> GetRefAsync()
         {
-            try
-            {
-                // The default reference is the one marked PADRAO = 1.
-                var referencia = await _context.TB_REF_INVENTARIO.AsNoTracking().FirstOrDefaultAsync(r => r.PADRAO == 1);
-                if (referencia == null)
-                {
-                    return new ApiDataService<TB_REF_INVENTARIO> { IsError = true, MessageError = "Nenhuma referência padrão encontrada." };
-                }
-                return new ApiDataService<TB_REF_INVENTARIO> { Data = referencia };
-            }
-            catch (Exception ex)
-            {
-                return new ApiDataService<TB_REF_INVENTARIO> { IsError = true, MessageError = ex.Message };
-            }
+            return PRINOVEL.Services.DepositoService.GetRefPadraoAsync(_context.TB_REF_INVENTARIO);
         }
 
         public async Task<ApiDataService<List<Depositos>>> GetDepositoEndNameAsync()

@@ -20,12 +20,20 @@ namespace PRINOVEL.Services
             _context = context;
         }
 
-        public async Task<ApiDataService<TB_REF_INVENTARIO>> GetRefAsync()
+        public Task<ApiDataService<TB_REF_INVENTARIO>> GetRefAsync()
+        {
+            return GetRefPadraoAsync(_context.TB_REF_INVENTARIO);
+        }
+
+        /// <summary>
+        /// The default reference is the one marked PADRAO = 1. DepositoTesteService reads it the
+        /// same way from OmegaTeste.
+        /// </summary>
+        internal static async Task<ApiDataService<TB_REF_INVENTARIO>> GetRefPadraoAsync(IQueryable<TB_REF_INVENTARIO> referencias)
         {
             try
             {
-                // The default reference is the one marked PADRAO = 1.
-                var referencia = await _context.TB_REF_INVENTARIO.AsNoTracking().FirstOrDefaultAsync(r => r.PADRAO == 1);
+                var referencia = await referencias.AsNoTracking().FirstOrDefaultAsync(r => r.PADRAO == 1);
                 if (referencia == null)
                 {
                     return new ApiDataService<TB_REF_INVENTARIO> { IsError = true, MessageError = "Nenhuma referência padrão encontrada." };

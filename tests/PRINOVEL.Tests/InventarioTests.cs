@@ -52,6 +52,7 @@ public class InventarioTests
         var client = await _app.ClientAsync();
         var referencia = await client.GetFromJsonAsync<ApiDataService<EndReferencia>>("api/Inventario/GetRef");
         Assert.Equal("REF-INV", referencia!.Data!.Referencia);
+        Assert.Equal("REF-INV", (await _app.Service<PRINOVEL.Interfaces.IDepositoService>().GetRefAsync()).Data!.REFERENCIA);
         var deposito = Assert.Single(referencia.Data.Deposito, d => d.DepositoId == 70);
         Assert.True(deposito.TemContagem);
         Assert.Equal(("A1", 1), (deposito.Endereco![0].LocalContagem, deposito.Endereco[0].ContagemAtual));
