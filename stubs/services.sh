@@ -13,7 +13,16 @@ start_postgres() {
   local version
   version=$(pg_lsclusters -h | awk 'NR==1 {print $1}')
   [ -n "$version" ] || { echo "services: no PostgreSQL cluster" >&2; return 1; }
-  pg_lsclusters -h | awk 'NR==1 {print $4}' | grep -q online || pg_ctlcluster "$version" main start || return 1
+  if ! pg_lsclusters -h | awk 'NR==1 {print $4}' | grep -q online; then
+    # Lock files left by a postmaster that no longer runs (their pid may now be another process's) block the start.
+    local lock pid
+    for lock in /var/run/postgresql/.s.PGSQL.*.lock "$(pg_lsclusters -h | awk 'NR==1 {print $6}')/postmaster.pid"; do
+      [ -f "$lock" ] || continue
+      pid=$(head -1 "$lock")
+      [ "$(cat /proc/"$pid"/comm 2>/dev/null)" = postgres ] || rm -f "$lock" "${lock%.lock}"
+    done
+    pg_ctlcluster "$version" main start || return 1
+  fi
   for _ in $(seq 30); do
     su postgres -c "psql -qtAc 'select 1'" >/dev/null 2>&1 && break
     sleep 1
