@@ -13,7 +13,7 @@ start_postgres() {
   local version
   version=$(pg_lsclusters -h | awk 'NR==1 {print $1}')
   [ -n "$version" ] || { echo "services: no PostgreSQL cluster" >&2; return 1; }
-  if ! pg_lsclusters -h | awk 'NR==1 {print $4}' | grep -q online; then
+  if ! su postgres -c "psql -qtAc 'select 1'" >/dev/null 2>&1; then
     # Lock files left by a postmaster that no longer runs (their pid may now be another process's) block the start.
     local lock pid
     for lock in /var/run/postgresql/.s.PGSQL.*.lock "$(pg_lsclusters -h | awk 'NR==1 {print $6}')/postmaster.pid"; do
