@@ -149,12 +149,12 @@ namespace PRINOVEL.Services
         {
             try
             {
-                // Unlike creation, the update checks MATRICULA and DOCUMENTO only against other
-                // active Visitante records. AsNoTracking keeps these lookups out of the change
+                // As creation does, the update checks MATRICULA, and also DOCUMENTO, against other
+                // active records of any type. AsNoTracking keeps these lookups out of the change
                 // tracker, so they add no tracked entities before the row is loaded below.
                 var registroComMatricula = await _context.PortariaRegistros
                     .AsNoTracking()
-                    .FirstOrDefaultAsync(r => r.MATRICULA == registro.MATRICULA && r.ATIVO && r.REGISTROID != registro.REGISTROID && r.TIPO == TipoRegistroPortaria.Visitante);
+                    .FirstOrDefaultAsync(r => r.MATRICULA == registro.MATRICULA && r.ATIVO && r.REGISTROID != registro.REGISTROID);
 
                 if (registroComMatricula != null)
                 {
@@ -163,7 +163,7 @@ namespace PRINOVEL.Services
 
                 var registroComDocumento = await _context.PortariaRegistros
                     .AsNoTracking()
-                    .FirstOrDefaultAsync(r => r.DOCUMENTO == registro.DOCUMENTO && r.ATIVO && r.REGISTROID != registro.REGISTROID && r.TIPO == TipoRegistroPortaria.Visitante);
+                    .FirstOrDefaultAsync(r => r.DOCUMENTO == registro.DOCUMENTO && r.ATIVO && r.REGISTROID != registro.REGISTROID);
 
                 if (registroComDocumento != null)
                 {

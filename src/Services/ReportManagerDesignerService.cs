@@ -73,23 +73,20 @@ namespace PRINOVEL.Services
                 rep.LoadFromFile(relFile);
                 rep.CreateNew();
 
-                // This path always returns IsError true, even when every step above completes.
                 return Task.FromResult(new ApiDataService<int>
                 {
-                    IsError = true,
-                    MessageError = "Erro ao gerar relatório"
+                    IsError = false,
+                    MessageError = String.Empty
                 });
 
             }
-            catch
+            catch (Exception ex)
             {
-                // The bare catch discards the exception, so the message carries no detail and Data
-                // is -1.
                 return Task.FromResult(new ApiDataService<int>
                 {
                     Data = -1,
                     IsError = true,
-                    MessageError = "Erro COM: "
+                    MessageError = $"Erro COM: {ex.Message}"
                 });
             }
         }

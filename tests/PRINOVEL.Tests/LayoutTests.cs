@@ -74,18 +74,26 @@ public class LayoutTests(AppFactory app)
         cut.Find("button").Click();
         cut.WaitForAssertion(() => Assert.Contains("Eu sou o Pedro", cut.Markup));
 
-        void Send(string text)
+        // As a user types: the text, then the last key released.
+        void Type(string text)
         {
             cut.Find("input").Input(text);
-            cut.Find("input").KeyUp("Enter");
+            cut.Find("input").KeyUp(text[^1].ToString());
         }
 
-        Send("   ");
+        Type("   ");
+        cut.Find("input").KeyUp("Enter");
         Assert.Single(cut.FindAll(".mud-chat"));
 
-        Send("preciso de ajuda");
+        // The field's value in the render tree follows the text, so emptying it reaches the browser.
+        Type("preciso de ajuda");
+        Assert.Equal("preciso de ajuda", cut.Find("input").GetAttribute("value"));
+        cut.Find("input").KeyUp("Enter");
         cut.WaitForAssertion(() => Assert.Contains("Claro! Posso ajudar com:", cut.Markup), TimeSpan.FromSeconds(3));
-        Send("xyz");
+        Assert.Equal("", cut.Find("input").GetAttribute("value"));
+        Type("xyz");
+        cut.WaitForAssertion(() => Assert.False(cut.FindAll(".chat-box button").Last().HasAttribute("disabled")));
+        cut.FindAll(".chat-box button").Last().Click();
         cut.WaitForAssertion(() => Assert.Contains("Desculpe, não entendi completamente.", cut.Markup), TimeSpan.FromSeconds(3));
         Assert.Equal(5, cut.FindAll(".mud-chat").Count);
 

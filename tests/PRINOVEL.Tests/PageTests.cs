@@ -124,7 +124,7 @@ public class PageTests(AppFactory app)
         cut.Find("form").Submit();
 
         var snackbar = ctx.Services.GetRequiredService<ISnackbar>();
-        cut.WaitForAssertion(() => Assert.StartsWith("Erro COM", Assert.Single(snackbar.ShownSnackbars).Message), Espera);
+        cut.WaitForAssertion(() => Assert.Matches("^Erro COM: .+", Assert.Single(snackbar.ShownSnackbars).Message), Espera);
     }
 
     /// <summary>

@@ -66,6 +66,13 @@ public class PortariaTests(AppFactory app)
         Assert.Equal("Nome Novo", lido.COLABORADOR_CONDUTOR);
         Assert.Equal(criado.DATACADASTRO, lido.DATACADASTRO, TimeSpan.FromMilliseconds(1));
         Assert.Contains(criado.REGISTROID, await AtivosAsync(client));
+
+        await client.PostAsJsonAsync("api/PortariaRegistro/PostCreate", Registro("P-301"));
+        alterado.MATRICULA = "P-301";
+        response = await client.PutAsJsonAsync("api/PortariaRegistro/PutUpdate", alterado);
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.Equal("Já existe um registro ativo com essa matrícula.", (await Read<PortariaRegistro>(response)).MessageError);
+        Assert.Equal("P-300", (await client.GetFromJsonAsync<ApiDataService<PortariaRegistro>>($"api/PortariaRegistro/GetById/{criado.REGISTROID}"))!.Data!.MATRICULA);
     }
 
     [Fact]

@@ -161,13 +161,14 @@ public partial class ChatBot : ComponentBase
                         {
                             await SendMessage();
                         }
-                        NewMessage = string.Empty;
                     }));
                     input.AddComponentParameter(51, "Value", NewMessage);
                     input.AddComponentParameter(52, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) =>
                     {
                         NewMessage = value;
                     }));
+                    // Without it the focused field would keep its text after SendMessage empties NewMessage.
+                    input.AddComponentParameter(58, "TextUpdateSuppression", false);
                     input.CloseComponent();
 
                     input.OpenComponent<MudIconButton>(53);
