@@ -3,6 +3,7 @@ using Domain.DTOs;
 using Domain.Enums;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
 using PRINOVEL.Components;
 using PRINOVEL.Components.Layout;
 using PRINOVEL.Components.Layout.Menu;
@@ -85,12 +86,13 @@ public class LayoutTests(AppFactory app)
         cut.Find("input").KeyUp("Enter");
         Assert.Single(cut.FindAll(".mud-chat"));
 
-        // The field's value in the render tree follows the text, so emptying it reaches the browser.
+        // The field holds the typed text until the send empties it.
         Type("preciso de ajuda");
-        Assert.Equal("preciso de ajuda", cut.Find("input").GetAttribute("value"));
+        var field = cut.FindComponent<MudTextField<string>>().Instance;
+        Assert.Equal("preciso de ajuda", field.Text);
         cut.Find("input").KeyUp("Enter");
         cut.WaitForAssertion(() => Assert.Contains("Claro! Posso ajudar com:", cut.Markup), TimeSpan.FromSeconds(3));
-        Assert.Equal("", cut.Find("input").GetAttribute("value"));
+        Assert.True(string.IsNullOrEmpty(field.Text));
         Type("xyz");
         cut.WaitForAssertion(() => Assert.False(cut.FindAll(".chat-box button").Last().HasAttribute("disabled")));
         cut.FindAll(".chat-box button").Last().Click();

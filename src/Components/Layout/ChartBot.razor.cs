@@ -17,6 +17,7 @@ public partial class ChatBot : ComponentBase
     private bool IsOpen = false;
     private string NewMessage = string.Empty;
     private ElementReference messagesContainer;
+    private MudTextField<string>? messageField;
     private DotNetObjectReference<ChatBot>? dotNetHelper;
     private bool isHovered = false;
     private string chatText = "Como posso te ajudar?";
@@ -167,8 +168,7 @@ public partial class ChatBot : ComponentBase
                     {
                         NewMessage = value;
                     }));
-                    // Without it the focused field would keep its text after SendMessage empties NewMessage.
-                    input.AddComponentParameter(58, "TextUpdateSuppression", false);
+                    input.AddComponentReferenceCapture(58, field => messageField = (MudTextField<string>)field);
                     input.CloseComponent();
 
                     input.OpenComponent<MudIconButton>(53);
@@ -231,6 +231,7 @@ public partial class ChatBot : ComponentBase
         AddUserMessage(NewMessage);
         // The field is cleared before the delay, so it empties at once while the reply is pending.
         NewMessage = string.Empty;
+        await messageField!.Clear();
 
         // Half-second pause before the bot answers.
         await Task.Delay(500);
