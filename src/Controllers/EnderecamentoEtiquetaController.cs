@@ -50,7 +50,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 
@@ -68,7 +68,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 
@@ -86,7 +86,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 
@@ -106,7 +106,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 
@@ -124,7 +124,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 
@@ -142,7 +142,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 
@@ -160,7 +160,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 
@@ -216,7 +216,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {ex.Message}" });
             }
         }
 

@@ -42,7 +42,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -60,7 +60,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -78,7 +78,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -96,7 +96,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -114,7 +114,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -132,7 +132,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -150,7 +150,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -168,7 +168,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -186,7 +186,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 
@@ -204,7 +204,7 @@ namespace PRINOVEL.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500, new Domain.Shared.ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" });
             }
         }
 

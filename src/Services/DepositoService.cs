@@ -93,7 +93,7 @@ namespace PRINOVEL.Services
                             }).ToList();
 
                         var temRua = enderecos.Where(r => r.DEPOSITO == item.DEPOSITO)
-                                              .Any(x => !string.IsNullOrEmpty(x.RUA));
+                                              .Any(x => !string.IsNullOrWhiteSpace(x.RUA));
 
                         depositosRetorno.Add(new Depositos
                         {

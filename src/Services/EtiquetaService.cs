@@ -150,7 +150,7 @@ public class EtiquetaService : IEtiquetaService
                 // Only the last character of EMP_FIL is used. For example, EMP_FIL 20010003 gives
                 // "3" and estab 3. If parsing fails, vw_eplt stays null and the lot balances below
                 // fall back to 0.
-                var estabChar = estabLote?.Last().ToString();
+                var estabChar = estabLote?.LastOrDefault().ToString();
                 if (short.TryParse(estabChar, out short estab))
                 {
                     vw_eplt = await _context.VW_EPLT.AsNoTracking()
@@ -986,6 +986,16 @@ public class EtiquetaService : IEtiquetaService
                     quantidadeRestante -= et.QUANTIDADE ?? 0;
                     if (quantidadeRestante <= 0)
                         break;
+                }
+
+                // No active label with a positive quantity took the request, so nothing is saved.
+                if (quantidadeRestante == dto.Quantidade)
+                {
+                    return new ApiDataService<bool>
+                    {
+                        IsError = true,
+                        MessageError = "Nenhuma etiqueta disponível para endereçamento neste lote."
+                    };
                 }
             }
 

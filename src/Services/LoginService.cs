@@ -112,7 +112,7 @@ namespace PRINOVEL.Services
                 }
                 else
                 {
-                    if (user.Password != reg.USERPASS)
+                    if (HandleThePassword.Crypt(user.Password) != reg.USERPASS)
                     {
                         return new ApiDataService<string>()
                         {
@@ -178,7 +178,7 @@ namespace PRINOVEL.Services
                 }
                 else
                 {
-                    if (user.Password != reg.USERPASS)
+                    if (HandleThePassword.Crypt(user.Password) != reg.USERPASS)
                     {
                         return new ApiDataService<string>()
                         {

@@ -52,7 +52,7 @@ namespace PRINOVEL.Services
                     // CreateInstance then throws, which lands in the catch below.
                     dynamic comReport = Activator.CreateInstance(comType);
                     comReport.LoadFromFile(relFile);
-                    comReport.PrintToPDF(relFile);
+                    comReport.PrintToPDF(pdfFile);
 
                 }
 
@@ -64,7 +64,7 @@ namespace PRINOVEL.Services
                 PrintOutPDF pdfOutput = new Reportman.Drawing.PrintOutPDF();
 
                 pdfOutput.FileName = pdfFile;
-                rep.LoadFromFile(pdfFile);
+                rep.LoadFromFile(relFile);
 
                 // Gera o PDF
                 pdfOutput.Print(rep.MetaFile);
@@ -108,6 +108,7 @@ namespace PRINOVEL.Services
                 }
 
                 var rep = new Report();
+                rep.LoadFromFile(relFile);
                 // Configurar relatório
                 bool oldValue = rep.PrintOnlyIfDataAvailable;
 
@@ -116,7 +117,7 @@ namespace PRINOVEL.Services
 
                 var pdfOutput = new PrintOutPDF
                 {
-                    FileName = relFile,
+                    FileName = Path.ChangeExtension(relFile, ".pdf"),
                     Compressed = true
                 };
 

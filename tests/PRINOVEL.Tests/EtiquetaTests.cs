@@ -164,6 +164,8 @@ public class EtiquetaTests(AppFactory app)
         {
             Enderecamento(db, Etiqueta(6601, 66, 660, quantidade: 5));
             db.TB_ETIQUETA.Add(Etiqueta(6602, 66, 660, ativa: 0, quantidade: 0));
+            db.TB_ETIQUETA.Add(Etiqueta(6603, 66, 661, ativa: 0));
+            db.VwEtiquetaLote.Add(new VwEtiquetaLote { EmpFil = 2310001, Deposito = 66, CProd = "PRD-ET", NLote = 661, IdEtiqueta = 6603, SaldoAEnder = 10 });
         });
         var client = await app.ClientAsync();
 
@@ -175,6 +177,12 @@ public class EtiquetaTests(AppFactory app)
 
         dto.Quantidade = 100;
         Assert.Equal("Quantidade informada excede o saldo do lote.", (await Read<bool>(await client.PutAsJsonAsync("api/EnderecamentoEtiqueta/GravarEnderecamento", dto))).MessageError);
+
+        var soInativas = new EnderecamentoEtiquetaDto { Etiqueta = 6603, Deposito = 66, Endereco = "A-01", Quantidade = 3, TypeTransferencia = 1, LoteOF = 661 };
+        Assert.Equal("Nenhuma etiqueta disponível para endereçamento neste lote.", (await Read<bool>(await client.PutAsJsonAsync("api/EnderecamentoEtiqueta/GravarEnderecamento", soInativas))).MessageError);
+        var inativa = app.Db<AppDbContextOmega>().TB_ETIQUETA.Single(e => e.ID_ETIQUETA == 6603);
+        Assert.Null(inativa.ENDERECO);
+        Assert.Equal(0, inativa.ATIVA);
     }
 
     [Fact]

@@ -51,13 +51,13 @@ public class LoginTests(AppFactory app)
     }
 
     [Fact]
-    public async Task A_password_sent_already_crypted_is_compared_as_sent()
+    public async Task The_stored_hash_sent_as_the_password_is_refused()
     {
-        var ok = await PostAsync("api/Login/PostWeb", new UserWeb { Username = "teste", Password = HandleThePassword.Crypt(AppFactory.Senha) });
-        Assert.False(ok.IsError);
+        var web = await PostAsync("api/Login/PostWeb", new UserWeb { Username = "teste", Password = HandleThePassword.Crypt(AppFactory.Senha) });
+        Assert.Equal((true, "Ocorreu um erro durante o login!"), (web.IsError, web.MessageError));
 
-        var wrong = await PostAsync("api/Login/PostWeb", new UserWeb { Username = "teste", Password = HandleThePassword.Crypt("errada") });
-        Assert.Equal("Ocorreu um erro durante o login!", wrong.MessageError);
+        var mobile = await PostAsync("api/Login", new UserMobile { Username = "teste", Password = HandleThePassword.Crypt(AppFactory.Senha) });
+        Assert.Equal((true, "Erro de login e senha"), (mobile.IsError, mobile.MessageError));
     }
 
     [Fact]

@@ -11,6 +11,7 @@ using PRINOVEL.Components.Pages.Portaria;
 using PRINOVEL.Components.Pages.Wms.Logistica;
 using PRINOVEL.Context;
 using PRINOVEL.Interfaces;
+using Domain.DTOs;
 
 namespace PRINOVEL.Tests;
 
@@ -111,10 +112,25 @@ public class PageTests(AppFactory app)
         Assert.Equal(antes, app.Db<AppDbContextRaldaren>().PortariaRegistros.Count());
     }
 
+    /// <summary>
+    /// Holds every request of the client until it is opened.
+    /// </summary>
+    private class Portao : DelegatingHandler
+    {
+        public TaskCompletionSource Aberto { get; } = new();
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            await Aberto.Task;
+            return await base.SendAsync(request, cancellationToken);
+        }
+    }
+
     [Fact]
     public async Task The_sign_form_shows_the_report_services_answer()
     {
-        await using var ctx = await Ui.SignedInAsync(app);
+        var portao = new Portao();
+        await using var ctx = await Ui.SignedInAsync(app, http: app.CreateDefaultClient(portao));
         var cut = RenderPage<PlacaAvisos>(ctx);
         Assert.Contains("Identificação de Itens", cut.Markup);
 
@@ -123,8 +139,34 @@ public class PageTests(AppFactory app)
             inputs[i].Change("Campo " + i);
         cut.Find("form").Submit();
 
+        bool ImprimirDesabilitado() => cut.FindAll("button").Single(b => b.TextContent.Contains("Imprimir")).HasAttribute("disabled");
+        cut.WaitForAssertion(() => Assert.True(ImprimirDesabilitado()), Espera);
+        portao.Aberto.SetResult();
+
         var snackbar = ctx.Services.GetRequiredService<ISnackbar>();
         cut.WaitForAssertion(() => Assert.Matches("^Erro COM: .+", Assert.Single(snackbar.ShownSnackbars).Message), Espera);
+        cut.WaitForAssertion(() => Assert.False(ImprimirDesabilitado()), Espera);
+    }
+
+    [Fact]
+    public async Task The_second_report_method_keeps_its_template_and_prints_it_beside()
+    {
+        const string modelo = @"C:\2025\Reporte_Manager\Exemplo.rep";
+        File.WriteAllText(modelo, "PLACA");
+        try
+        {
+#pragma warning disable CA1416
+            var resposta = await new PRINOVEL.Services.ReportManagerDesignerService().PostReportManagerDesignerAsync2(new ReportRequestDto());
+#pragma warning restore CA1416
+            Assert.Equal("Componente COM não encontrado", resposta.MessageError);
+            Assert.Equal("PLACA", File.ReadAllText(modelo));
+            Assert.Equal("PLACA", File.ReadAllText(Path.ChangeExtension(modelo, ".pdf")));
+        }
+        finally
+        {
+            File.Delete(modelo);
+            File.Delete(Path.ChangeExtension(modelo, ".pdf"));
+        }
     }
 
     /// <summary>

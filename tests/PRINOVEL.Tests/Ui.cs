@@ -16,12 +16,12 @@ namespace PRINOVEL.Tests;
 /// </summary>
 public static class Ui
 {
-    public static BunitContext Context(AppFactory app, IAuditoriaEmailService? auditoria = null)
+    public static BunitContext Context(AppFactory app, IAuditoriaEmailService? auditoria = null, HttpClient? http = null)
     {
         var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
         ctx.Services.AddMudServices();
-        ctx.Services.AddSingleton(app.CreateClient());
+        ctx.Services.AddSingleton(http ?? app.CreateClient());
         ctx.Services.AddSingleton<ITokenStorage, TokenStorage>();
         ctx.Services.AddSingleton<SessionState>();
         ctx.Services.AddSingleton(auditoria ?? app.Service<IAuditoriaEmailService>());
@@ -34,9 +34,9 @@ public static class Ui
     /// <summary>
     /// The same context with the token of a web login of the given user already stored.
     /// </summary>
-    public static async Task<BunitContext> SignedInAsync(AppFactory app, string user = "teste")
+    public static async Task<BunitContext> SignedInAsync(AppFactory app, string user = "teste", HttpClient? http = null)
     {
-        var ctx = Context(app);
+        var ctx = Context(app, http: http);
         var login = await app.Service<ILoginService>().LoginPostAsync(new UserWeb { Username = user, Password = AppFactory.Senha, Environment = EnvironmentEnum.Producao });
         await ctx.Services.GetRequiredService<ITokenStorage>().SaveTokenAsync(login.Data!);
         return ctx;

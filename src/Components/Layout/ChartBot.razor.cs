@@ -11,7 +11,7 @@ namespace PRINOVEL.Components.Layout;
 /// it renders a panel with a header, the message list and an input row. Messages live only in this
 /// instance, so they last as long as the component does.
 /// </summary>
-public partial class ChatBot : ComponentBase
+public partial class ChatBot : ComponentBase, IDisposable
 {
     [Inject] private IJSRuntime JSRuntime { get; set; } = null!;
     private bool IsOpen = false;
@@ -214,12 +214,14 @@ public partial class ChatBot : ComponentBase
         };
     }
 
-    private void ToggleChat()
+    private async Task ToggleChat()
     {
         IsOpen = !IsOpen;
         if (IsOpen)
         {
-            ScrollToBottom();
+            // Yielding lets the open panel render first, so the scroll finds the message list.
+            await Task.Yield();
+            await ScrollToBottom();
         }
     }
 
@@ -228,6 +230,7 @@ public partial class ChatBot : ComponentBase
         // Empty or whitespace-only input adds nothing and gets no reply.
         if (string.IsNullOrWhiteSpace(NewMessage)) return;
 
+        var userMessage = NewMessage;
         AddUserMessage(NewMessage);
         // The field is cleared before the delay, so it empties at once while the reply is pending.
         NewMessage = string.Empty;
@@ -235,8 +238,8 @@ public partial class ChatBot : ComponentBase
 
         // Half-second pause before the bot answers.
         await Task.Delay(500);
-        // The user's message was appended just above, so Last() normally returns it.
-        string botResponse = ProcessUserInput(Messages.Last().Text);
+        // The reply answers this call's own message, even when another was sent during the pause.
+        string botResponse = ProcessUserInput(userMessage);
 
         AddBotMessage(botResponse);
     }

@@ -38,7 +38,7 @@ public class PortariaRegistroController : ControllerBase
             // become 500.
             return response.IsError ? BadRequest(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 
     [HttpGet("GetAtivos")]
@@ -50,7 +50,7 @@ public class PortariaRegistroController : ControllerBase
             var response = await _portariaService.GetAtivosAsync();
             return response.IsError ? BadRequest(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ public class PortariaRegistroController : ControllerBase
             // 200.
             return response == null ? NotFound(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 
     [HttpGet("GetByMatricula/{matricula}")]
@@ -80,7 +80,7 @@ public class PortariaRegistroController : ControllerBase
             var response = await _portariaService.GetByMatriculaAsync(matricula);
             return response == null ? NotFound(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ public class PortariaRegistroController : ControllerBase
             var response = await _portariaService.CreateAsync(data);
             return response.IsError ? BadRequest(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 
     [HttpPut("PutUpdate")]
@@ -108,7 +108,7 @@ public class PortariaRegistroController : ControllerBase
             var response = await _portariaService.UpdateAsync(data);
             return response.IsError ? BadRequest(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 
     [HttpDelete("Delete/{id}")]
@@ -121,7 +121,7 @@ public class PortariaRegistroController : ControllerBase
             // Here a service error is reported as 404 rather than 400.
             return response.IsError ? NotFound(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 
     [HttpPatch("ToggleAtivo/{id}")]
@@ -134,6 +134,6 @@ public class PortariaRegistroController : ControllerBase
             // A successful call whose Data is false also yields 404.
             return response.IsError || !response.Data ? NotFound(response) : Ok(response);
         }
-        catch (Exception e) { return StatusCode(500, e); }
+        catch (Exception e) { return StatusCode(500, new ApiDataService<object> { IsError = true, MessageError = $"Erro interno do servidor: {e.Message}" }); }
     }
 }

@@ -33,7 +33,7 @@ public partial class ChatBot: ComponentBase
         if (e.Key == "Enter")
         {
             // Captura o elemento <input> do textfield
-            var inputElement = await JSRuntime.InvokeAsync<IJSObjectReference>("document.querySelector", "input[type='text']");
+            await using var inputElement = await JSRuntime.InvokeAsync<IJSObjectReference>("document.querySelector", "input[type='text']");
 
             // Passa todo o texto do input
             var result = await JSRuntime.InvokeAsync<string>("window.chatBot.answerChat", inputElement);

@@ -136,9 +136,10 @@ namespace PRINOVEL.Components.Layout.Menu
                     builder.CloseComponent();
                     return;
                 }
+                return;
             }
 
-            // Reached by non-containers, and also by containers whose check above did not return.
+            // Reached only by non-containers.
             builder.OpenComponent<MudNavLink>(6);
             builder.AddAttribute(7, "Href", item.Url);
             builder.AddAttribute(8, "Icon", item.Icon);

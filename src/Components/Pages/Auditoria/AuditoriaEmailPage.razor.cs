@@ -30,6 +30,11 @@ public partial class AuditoriaEmailPage : ComponentBase
             // response leaves the previous rows, or an empty list on first load.
             auditorias = response.Data.OrderByDescending(a => a.DataEnvio).ToList();
         }
+        else
+        {
+            // The error's own message tells it from a table with no rows.
+            Snackbar.Add(response.MessageError, Severity.Error);
+        }
         loading = false;
     }
 

@@ -296,8 +296,8 @@ public class SendEmailPage: ComponentBase
         Domain.Models.Auditoria newid = new()
         {
             Id = (auditoriaList.Count == 0 ? 1 : auditoriaList.Last().Id + 1),
-            Name = auditoria.Name,
-            Email = auditoria.Email,
+            Name = Request.Name,
+            Email = Request.Email,
             Status = result.IsError
         };
 

@@ -157,7 +157,7 @@ namespace PRINOVEL.Components.Pages.Portaria
         /// Saves through the view model, reports the outcome in a snackbar and closes the dialog on
         /// both outcomes.
         /// </summary>
-        private async void OnValidSubmit(EditContext context)
+        private async Task OnValidSubmit(EditContext context)
         {
             ApiDataService<PortariaRegistro> operation = new();
             // 0 marks an entry not yet stored, so POST creates it. Any other ID is updated with

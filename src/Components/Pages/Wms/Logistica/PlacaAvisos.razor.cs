@@ -231,16 +231,17 @@ namespace PRINOVEL.Components.Pages.Wms.Logistica
             builder.CloseComponent();
         }
      
-        private async void OnValidSubmit(EditContext context)
+        private async Task OnValidSubmit(EditContext context)
         {
+            // The Print button stays disabled until the service call returns.
             success = true;
 
            
 
-            success = false;
-
             // The notification is built only after the service call returns its result.
             var res = await _viewModels.PostPlacaAvisoPelrotiaAsync(_pelrotiaSlected);
+
+            success = false;
 
             var result = res;
             // This sets the position on the shared Snackbar configuration, so later snackbars from
