@@ -18,7 +18,7 @@ namespace PRINOVEL.Components.Pages.Portaria
     /// makes the save a create, and any other value makes it an update. On success it closes with
     /// the saved data.
     /// </summary>
-    public class DialogRegistroPessoas : InteractivveServerBase
+    public class DialogRegistroPessoas : InteractiveServerBase
     {
         [CascadingParameter]
         private IMudDialogInstance MudDialog { get; set; } = null!;

@@ -6,7 +6,7 @@ namespace PRINOVEL.Components
     /// <summary>
     /// Base of the interactive pages and dialogs: the dialog service and a snackbar shortcut.
     /// </summary>
-    public class InteractivveServerBase : ComponentBase
+    public class InteractiveServerBase : ComponentBase
     {
         [Inject]
         protected IDialogService _dialogService { get; set; } = default!;
