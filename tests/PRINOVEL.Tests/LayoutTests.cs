@@ -109,7 +109,7 @@ public class LayoutTests(AppFactory app)
         await using var ctx = Ui.Context(app);
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
         navigation.NavigateTo("/em-construcao");
-        var cut = ctx.Render<EmContrucao>();
+        var cut = ctx.Render<EmConstrucao>();
         Assert.Contains("imagens/engineer.png", cut.Markup);
         cut.Find("button").Click();
         Assert.Equal("http://localhost/", navigation.Uri);

@@ -2,12 +2,9 @@ using MudBlazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using System.Web;
-using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
-using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using MudBlazor;
 using MudBlazor.Services;
 using PRINOVEL;
 using PRINOVEL.Components;
@@ -19,7 +16,7 @@ namespace PRINOVEL.Components.Layout;
 /// </summary>
 [Route("/em-construcao")]
 [Layout(typeof(MainLayout))]
-public class EmContrucao : ComponentBase
+public class EmConstrucao : ComponentBase
 {
     [Inject] private NavigationManager Navigation { get; set; } = null!;
 
