@@ -192,7 +192,7 @@ public class SendEmailPage: ComponentBase
     private void RenderListSection(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudDataGrid<Domain.Models.Auditoria>>(0);
-        builder.AddComponentParameter(1, "Items", Elements2);
+        builder.AddComponentParameter(1, "Items", Auditorias);
         builder.AddComponentParameter(2, "Filterable", true);
         builder.AddComponentParameter(3, "Style", "width: 950px");
         // _rightClick decides which gesture opens the row menu. Only one of RowContextMenuClick
@@ -260,7 +260,7 @@ public class SendEmailPage: ComponentBase
     /// The grid gets the live list, so rows added on submit show up on the next render without
     /// being reassigned.
     /// </summary>
-    private IEnumerable<Domain.Models.Auditoria> Elements2 => auditoriaList.AsEnumerable();
+    private IEnumerable<Domain.Models.Auditoria> Auditorias => auditoriaList.AsEnumerable();
 
     private async Task OnValidSubmit(EditContext context)
     {
@@ -293,7 +293,7 @@ public class SendEmailPage: ComponentBase
             }
         );
 
-        Domain.Models.Auditoria newid = new()
+        Domain.Models.Auditoria novaAuditoria = new()
         {
             Id = (auditoriaList.Count == 0 ? 1 : auditoriaList.Last().Id + 1),
             Name = Request.Name,
@@ -301,7 +301,7 @@ public class SendEmailPage: ComponentBase
             Status = result.IsError
         };
 
-        auditoriaList.Add(newid);
+        auditoriaList.Add(novaAuditoria);
         
         // Giving EditForm a new Model object makes it build a new EditContext. This clears both
         // the fields and their validation state for the next entry.

@@ -174,7 +174,7 @@ namespace PRINOVEL.Components.Pages.Portaria
 
             // The same MessageError text is shown on success and on failure. Only severity and
             // color follow IsError.
-            Snackbar(operation.MessageError, operation.IsError ? Severity.Error : Severity.Success, (Color)(operation.IsError ? Color.Error : Color.Success));
+            Snackbar(operation.MessageError, operation.IsError ? Severity.Error : Severity.Success, operation.IsError ? Color.Error : Color.Success);
 
             if (!operation.IsError)
             {

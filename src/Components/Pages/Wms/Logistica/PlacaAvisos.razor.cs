@@ -22,7 +22,7 @@ namespace PRINOVEL.Components.Pages.Wms.Logistica
         [Inject]
         private ISnackbar Snackbar { get; set; }
         [Inject]
-        private PRINOVEL.Components.ViewModels.PlacaAvisosViewModel _viewModels { get; set; }
+        private PRINOVEL.Components.ViewModels.PlacaAvisosViewModel _viewModel { get; set; }
         /// <summary>
         /// Starting at 1 means the first sign type and its form show on first load.
         /// </summary>
@@ -31,11 +31,10 @@ namespace PRINOVEL.Components.Pages.Wms.Logistica
         /// This instance is the EditForm model and the submit payload. Nothing here replaces it, so
         /// typed values stay after a submit.
         /// </summary>
-        public Pelrotia _pelrotiaSlected = new Pelrotia();
-        public PlacaDeAviso _ = new PlacaDeAviso();
+        public Pelrotia _pelrotiaSelected = new Pelrotia();
+        public PlacaDeAviso _placaDeAviso = new PlacaDeAviso();
 
         private bool success;
-        SelectionMode selectionModef;
 
         /// <summary>
         /// The layout is a container holding a grid with two items: the sign-type menu and the
@@ -146,15 +145,15 @@ namespace PRINOVEL.Components.Pages.Wms.Logistica
             builder.AddComponentParameter(2, "Elevation", 1);
             builder.AddAttribute(3, "ChildContent", (RenderFragment)(paper =>
             {
-                // The title is Item2 of the first entry in _.PlacaDeAvisoList whose Item1 equals
-                // the selected value.
-                RenderTitle(paper, _.PlacaDeAvisoList.FirstOrDefault(x => x.Item1 == SelectedValue).Item2);
+                // The title is Item2 of the first entry in _placaDeAviso.PlacaDeAvisoList whose
+                // Item1 equals the selected value.
+                RenderTitle(paper, _placaDeAviso.PlacaDeAvisoList.FirstOrDefault(x => x.Item1 == SelectedValue).Item2);
 
                 // Only sign type 1 has a form. For types 2–4 the panel shows just the title.
                 if (SelectedValue.Equals(1))
                 {
                     paper.OpenComponent<EditForm>(10);
-                    paper.AddComponentParameter(11, "Model", _pelrotiaSlected);
+                    paper.AddComponentParameter(11, "Model", _pelrotiaSelected);
                     paper.AddComponentParameter(12, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, OnValidSubmit));
                     // EditForm supplies its EditContext here. With DataAnnotationsValidator
                     // inside, OnValidSubmit runs only when the model's data-annotation rules pass.
@@ -170,11 +169,11 @@ namespace PRINOVEL.Components.Pages.Wms.Logistica
                             // The expression lets MudTextField find the validation messages for
                             // that property. Value plus ValueChanged make the two-way binding, so
                             // all three must name the same property.
-                            RenderTextField(grid, "Descricao", () => _pelrotiaSlected.Descricao, _pelrotiaSlected.Descricao, value => _pelrotiaSlected.Descricao = value);
-                            RenderTextField(grid, "Cabecalho", () => _pelrotiaSlected.Cabecalho, _pelrotiaSlected.Cabecalho, value => _pelrotiaSlected.Cabecalho = value);
-                            RenderTextField(grid, "Corpo", () => _pelrotiaSlected.Corpo, _pelrotiaSlected.Corpo, value => _pelrotiaSlected.Corpo = value);
-                            RenderTextField(grid, "Rodape1", () => _pelrotiaSlected.Rodape1, _pelrotiaSlected.Rodape1, value => _pelrotiaSlected.Rodape1 = value);
-                            RenderTextField(grid, "Rodape2", () => _pelrotiaSlected.Rodape2, _pelrotiaSlected.Rodape2, value => _pelrotiaSlected.Rodape2 = value);
+                            RenderTextField(grid, "Descricao", () => _pelrotiaSelected.Descricao, _pelrotiaSelected.Descricao, value => _pelrotiaSelected.Descricao = value);
+                            RenderTextField(grid, "Cabecalho", () => _pelrotiaSelected.Cabecalho, _pelrotiaSelected.Cabecalho, value => _pelrotiaSelected.Cabecalho = value);
+                            RenderTextField(grid, "Corpo", () => _pelrotiaSelected.Corpo, _pelrotiaSelected.Corpo, value => _pelrotiaSelected.Corpo = value);
+                            RenderTextField(grid, "Rodape1", () => _pelrotiaSelected.Rodape1, _pelrotiaSelected.Rodape1, value => _pelrotiaSelected.Rodape1 = value);
+                            RenderTextField(grid, "Rodape2", () => _pelrotiaSelected.Rodape2, _pelrotiaSelected.Rodape2, value => _pelrotiaSelected.Rodape2 = value);
 
                             grid.OpenComponent<MudItem>(20);
                             grid.AddComponentParameter(21, "xs", 12);
@@ -239,11 +238,10 @@ namespace PRINOVEL.Components.Pages.Wms.Logistica
            
 
             // The notification is built only after the service call returns its result.
-            var res = await _viewModels.PostPlacaAvisoPelrotiaAsync(_pelrotiaSlected);
+            var result = await _viewModel.PostPlacaAvisoPelrotiaAsync(_pelrotiaSelected);
 
             success = false;
 
-            var result = res;
             // This sets the position on the shared Snackbar configuration, so later snackbars from
             // the same service also appear at the bottom right.
             Snackbar.Configuration.PositionClass = Defaults.Classes.Position.BottomEnd;
