@@ -29,10 +29,10 @@ namespace PRINOVEL.Controllers
         /// BaixarEtiqueta.
         /// </summary>
         private readonly IEtiquetaTesteService _IEtiquetaTesteService;
-        public EnderecamentoEtiquetaController(IEtiquetaService iService, IEtiquetaTesteService iservice2)
+        public EnderecamentoEtiquetaController(IEtiquetaService iService, IEtiquetaTesteService iTesteService)
         {
             _IEtiquetaService = iService;
-            _IEtiquetaTesteService = iservice2;
+            _IEtiquetaTesteService = iTesteService;
         }
 
         [HttpGet("GetEtiqueta/{id}")]

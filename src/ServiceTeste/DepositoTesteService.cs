@@ -44,13 +44,13 @@ namespace PRINOVEL.ServiceTeste
                 {
                     // One query runs per warehouse, and only addresses flagged 'S' are kept.
                     var ende = await _context.TB_ENDER
-                    .Where(d => d.DEPOSITO == (int)item.DEPOSITO
+                    .Where(d => d.DEPOSITO == item.DEPOSITO
                     && d.FL_ATIVO != null && d.FL_ATIVO == 'S')
                     .ToListAsync();
 
                     var depodet = new Depositos()
                     {
-                        Deposito = (int)item.DEPOSITO,
+                        Deposito = item.DEPOSITO,
                         Nome = item.NOME,
                         Enderecos = new List<Enderecos>()
                     };
@@ -100,7 +100,7 @@ namespace PRINOVEL.ServiceTeste
         {
             try
             {
-                var filta = await _context.FILI
+                var filiais = await _context.FILI
                     .Where(fl => fl.FILIAL == 1 
                     && fl.ESTAB == 1 && fl.EMPRESA == 231
                     &&  fl.DEPOSITO != 0)

@@ -99,11 +99,10 @@ namespace PRINOVEL.ServiceTeste
         {
             try
             {
-                // The depot filter casts Deposito to int to match the parameter. When several view
-                // rows match, FirstOrDefault keeps only the first.
+                // When several view rows match, FirstOrDefault keeps only the first.
                 var etiqueta = await _context.VwEtiquetaLote
                     .AsNoTracking()
-                    .Where(e => e.IdEtiqueta == id && (int)e.Deposito == depos)
+                    .Where(e => e.IdEtiqueta == id && e.Deposito == depos)
                     .Select(e => new
                     {
                         e.EmpFil,
@@ -149,21 +148,21 @@ namespace PRINOVEL.ServiceTeste
 
                 // EmpFil holds company and branch together, and the last four digits are the
                 // establishment. For example, 120025 % 10000 = 25, which fits a short.
-                short Estab = (short)(etiqueta.EmpFil % 10000);
+                short estab = (short)(etiqueta.EmpFil % 10000);
 
-                var result_2 = new EnderecamentoEtiqueta()
+                var enderecamento = new EnderecamentoEtiqueta()
                 {
                     Etiquetas = result,
-                    Estab = (int)Estab,
+                    Estab = estab,
                     EmpFil = etiqueta.EmpFil.ToString(),
                     Deposito = depos,
                     Endereco = etiqueta.Endereco,
                     Etiqueta = id,
-                    LoteOF = (int)etiqueta.NLote,
+                    LoteOF = etiqueta.NLote,
                     QtdAEnderecar = etiqueta.Qtde ?? 0.0m,
                     Codigo = etiqueta.CProd,
-                    SaldoDispLote = etiqueta.SaldoLote ?? 0.0m,  // ✅ Saldo Disp. Lote
-                    SaldoEnderecado = etiqueta.QtdEnder ?? 0.0m,  // ✅ Saldo Endereçado
+                    SaldoDispLote = etiqueta.SaldoLote ?? 0.0m,  // Saldo Disp. Lote
+                    SaldoEnderecado = etiqueta.QtdEnder ?? 0.0m,  // Saldo Endereçado
                     SaldoAEnderecar = (etiqueta.SaldoLote - etiqueta.QtdEnder) < 1.0m
                         ? 0m
                         : ((etiqueta.SaldoLote - etiqueta.QtdEnder) ?? 0.0m),
@@ -171,7 +170,7 @@ namespace PRINOVEL.ServiceTeste
 
                 return new ApiDataService<EnderecamentoEtiqueta>
                 {
-                    Data = result_2,
+                    Data = enderecamento,
                     IsError = false,
                     MessageError = $"Etiqueta {id} recuperada com sucesso. Encontradas {result.Count} etiquetas relacionadas para o produto {etiqueta.CProd}."
                 };
@@ -656,7 +655,7 @@ namespace PRINOVEL.ServiceTeste
 
                 long? parseEmpFil = etiqueta.EMP_FIL % 10000;  //extrai o estab do EMP_FIL, que é no formato EMP+ FIL
 
-                short field = (short)parseEmpFil!;
+                short estab = (short)parseEmpFil!;
 
                 // If the result's Data is filled, it is the fixed address of the product. If it is
                 // empty or whitespace, the product has no fixed address and any valid address is
@@ -685,7 +684,7 @@ namespace PRINOVEL.ServiceTeste
                 // tracking.
                 var saldoDisponivel = await _context.VwEtiquetaLote
                     .AsNoTracking()
-                    .FirstOrDefaultAsync(e => e.IdEtiqueta == etiqueta.ID_ETIQUETA && (int)e.Deposito == etiqueta.DEPOSITO);
+                    .FirstOrDefaultAsync(e => e.IdEtiqueta == etiqueta.ID_ETIQUETA && e.Deposito == etiqueta.DEPOSITO);
                 if (saldoDisponivel is null)
                 {
                     return new ApiDataService<bool>

@@ -71,7 +71,7 @@ namespace PRINOVEL.ServiceTeste
 
                     depositos.Add(new Deposito
                     {
-                        DepositoId = (int)fili.DEPOSITO,
+                        DepositoId = fili.DEPOSITO,
                         DepositoNome = fili.NOME,
                         TemContagem = lstTbStatusInv?.Count > 0,
                         Endereco = enderecos
@@ -159,8 +159,7 @@ namespace PRINOVEL.ServiceTeste
                           && IN.FILIAL == data.Filial
                           && IN.ESTAB == data.Estab)
                           .MaxAsync(IN => (int?)IN.SEQ);
-                var newInventario = data;
-                newInventario.Sequencia = lastSequencia ?? 0;
+                data.Sequencia = lastSequencia ?? 0;
 
                 data.Sequencia += 1;
                 data.Ficha = 1;

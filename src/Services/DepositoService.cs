@@ -97,7 +97,7 @@ namespace PRINOVEL.Services
 
                         depositosRetorno.Add(new Depositos
                         {
-                            Deposito = (int)item.DEPOSITO,
+                            Deposito = item.DEPOSITO,
                             Nome = item.NOME,
                             Enderecos = listaEnderecos,
                             TemRua = temRua

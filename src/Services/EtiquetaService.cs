@@ -730,7 +730,7 @@ public class EtiquetaService : IEtiquetaService
             var estabLote = primeiraEtiqueta.EMP_FIL % 10000;
             short estab = (short)estabLote;
             // EMP_FIL.Value throws when EMP_FIL is null. The catch then rolls back.
-            var response = await _estqService.ValidarSeEnderecoFixoOuDinamicoAsync((int)primeiraEtiqueta.EMP_FIL.Value, 1, (short)dto.Deposito, primeiraEtiqueta.C_PROD);
+            var response = await _estqService.ValidarSeEnderecoFixoOuDinamicoAsync(primeiraEtiqueta.EMP_FIL.Value, 1, (short)dto.Deposito, primeiraEtiqueta.C_PROD);
             if (response is null || response.IsError)
             {
                 return new ApiDataService<bool> { IsError = true, MessageError = response?.MessageError ?? "Produto não encontrado ou inválido no depósito informado." };
@@ -883,7 +883,7 @@ public class EtiquetaService : IEtiquetaService
                 };
             }
 
-            var response = await _estqService.ValidarSeEnderecoFixoOuDinamicoAsync((int)etiqueta.EMP_FIL.Value, 1, (short)dto.Deposito, etiqueta.C_PROD);
+            var response = await _estqService.ValidarSeEnderecoFixoOuDinamicoAsync(etiqueta.EMP_FIL.Value, 1, (short)dto.Deposito, etiqueta.C_PROD);
             if (response is null || response.IsError)
             {
                 return new ApiDataService<bool>

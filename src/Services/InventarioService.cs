@@ -56,7 +56,7 @@ public class InventarioService : IInventarioService
             }
 
             // Busca os depósitos para a filial 1, estabelecimento 1 e empresa 231
-            var efili = await _context.FILI
+            var filiais = await _context.FILI
                 .Where(fl => fl.FILIAL == 1 && fl.ESTAB == 1 && fl.EMPRESA == 231 && fl.DEPOSITO != 0)
                 .OrderBy(fl => fl.DEPOSITO)
                 .ToListAsync();
@@ -64,23 +64,21 @@ public class InventarioService : IInventarioService
             var depositos = new List<Deposito>();
 
             // Runs one status query per deposit.
-            foreach (var fili in efili)
+            foreach (var fili in filiais)
             {
                 // Verifica se existe um registro de inventário aberto para a referência padrão e foi iniciado
                 var statusInvRow = await _context.TB_STATUS_INV
                     .Where(si => si.REFERENCIA == referenciaPadrao && si.DEPOSITO == fili.DEPOSITO && si.ST_CONTAGEM == 0)
                     .ToListAsync();
 
-                var lc = statusInvRow;
-
                 List<Local>? endereco = null;
 
                 // When a deposit has no open count, Endereco stays null rather than an empty list,
                 // and TemContagem is false.
-                if(lc != null && lc.Count > 0)
+                if(statusInvRow != null && statusInvRow.Count > 0)
                 {
                     endereco = new List<Local>();
-                    foreach(var item in lc)
+                    foreach(var item in statusInvRow)
                     {
                         // Cria o local de contagem
                         endereco.Add(new Local
@@ -97,7 +95,7 @@ public class InventarioService : IInventarioService
                 {
                     DepositoId = fili.DEPOSITO,
                     DepositoNome = fili.NOME,
-                    TemContagem = lc.Count > 0 ? true : false,
+                    TemContagem = statusInvRow.Count > 0 ? true : false,
                     Endereco = endereco
                 });
             }
@@ -463,18 +461,18 @@ public class InventarioService : IInventarioService
                 if (string.IsNullOrEmpty(dto.NumLote.ToString()) || dto.NumLote == 0)
                 {
                     // caso o lote seja null ou vazio realiza a consulta do lote/ordem referente ao item e ao depósito informado
-                    var num = await _context.VW_LOTE_ATIVO_FECHAMENTO
+                    var loteAtivo = await _context.VW_LOTE_ATIVO_FECHAMENTO
                         .Where(l => l.CProd == dto.CodItem && 
                                     l.Deposito == dto.Deposito)
                         .OrderBy(l => l.CProd)
                         .ThenBy(l => l.SituacaoTributaria)
                         .FirstOrDefaultAsync();
 
-                    if (num == null) 
+                    if (loteAtivo == null) 
                        throw new ApplicationException("Não foram encontrados lotes do item nesse depósito. " +
                            "Certifique-se de que o código digitado pertence ao depósito inventariado.");
 
-                    dto.NumLote = Convert.ToInt32(num.Lote);
+                    dto.NumLote = Convert.ToInt32(loteAtivo.Lote);
                     return true;
                 }
 

@@ -46,7 +46,7 @@ namespace PRINOVEL.Services
         //Consultar dados de login do Id do usuario na tabela TB_USER
         public async Task<TB_USER> LoginGetByAsync(int UserID)
         {
-            return await _context.TB_USER.FirstOrDefaultAsync(x => x.USERID == (decimal)UserID);
+            return await _context.TB_USER.FirstOrDefaultAsync(x => x.USERID == UserID);
         }
 
         public async Task<TB_USER> LoginGetUserLoginAsync(string userlogin)
@@ -300,7 +300,7 @@ namespace PRINOVEL.Services
 
                 // Using LINQ method syntax for better formatting
                 var result = await _context.PermissaoUsuario
-                    .Where(x => x.IdUsuario == (decimal)reg.USERID)
+                    .Where(x => x.IdUsuario == reg.USERID)
                     .GroupBy(p => p.IdCod)
                     .Select(g => new PermissaoUsuarioDto
                     {
@@ -315,19 +315,16 @@ namespace PRINOVEL.Services
 
                 return result ?? new List<PermissaoUsuarioDto>();
             }
-            catch (ArgumentException ex)
+            catch (ArgumentException)
             {
-                string message = ex.Message;
                 return new List<PermissaoUsuarioDto>();
             }
-            catch (InvalidOperationException ex)
+            catch (InvalidOperationException)
             {
-                string message = ex.Message;
                 throw;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string message = ex.Message;
                 throw;
             }
         }

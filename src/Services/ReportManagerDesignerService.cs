@@ -110,8 +110,6 @@ namespace PRINOVEL.Services
                 var rep = new Report();
                 rep.LoadFromFile(relFile);
                 // Configurar relatório
-                bool oldValue = rep.PrintOnlyIfDataAvailable;
-
                 // Define a propriedade
                 rep.AsyncExecution = false;
 

@@ -7,7 +7,6 @@ namespace Reportman.Reporting
 {
     public class Report
     {
-        public bool PrintOnlyIfDataAvailable { get; set; }
         public bool AsyncExecution { get; set; } = true;
         public MetaFile MetaFile { get; private set; } = new MetaFile();
 
