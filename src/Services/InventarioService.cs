@@ -101,7 +101,7 @@ public class InventarioService : IInventarioService
             }
 
             // Filial is fixed at 1 to match the branch filter used on FILI.
-            var enditem = new EndReferencia
+            var endReferencia = new EndReferencia
             {
                Filial = 1,
                Referencia = referenciaPadrao,
@@ -110,7 +110,7 @@ public class InventarioService : IInventarioService
 
             return new ApiDataService<EndReferencia>
             {
-                Data = enditem,
+                Data = endReferencia,
                 MessageError = string.Empty
             };
         }

@@ -127,9 +127,9 @@ namespace PRINOVEL.Services
                 // The duplicate check matches MATRICULA against active records of any type, so an
                 // active staff record also blocks a visitor with the same number. Inactive records
                 // never block.
-                var raiz = await _context.PortariaRegistros.FirstOrDefaultAsync(r => r.MATRICULA == registro.MATRICULA && r.ATIVO);
+                var registroComMatricula = await _context.PortariaRegistros.FirstOrDefaultAsync(r => r.MATRICULA == registro.MATRICULA && r.ATIVO);
 
-                if (raiz != null)
+                if (registroComMatricula != null)
                 {
                     return new ApiDataService<PortariaRegistro> { IsError = true, MessageError = $"Já existe um {registro.TIPO.GetDisplayName()} ativo com o número {registro.MATRICULA}." };
                 }
